@@ -1,0 +1,9 @@
+namespace LocksmithCore
+{
+    /// <summary>
+    /// ILSClientCallback service client call back
+    /// </summary>
+    public interface ILSClientCallback
+    {
+    }
+}
