@@ -1,4 +1,4 @@
-using Common.LocksmithLog;
+using static Common.LocksmithLog;
 
 using System;
 using System.IO;

@@ -4,7 +4,7 @@ using System.Net;
 using System.ServiceModel;
 using System.Text;
 using System.Xml.Serialization;
-using Common.LocksmithLog;
+using static Common.LocksmithLog;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace LocksmithCore

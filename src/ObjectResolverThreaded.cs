@@ -1,4 +1,5 @@
 using System;
+using Xtractor.DataAccess.DataEntities;
 
 namespace LocksmithCore
 {
