@@ -124,7 +124,7 @@ namespace LocksmithCore
                     }
                     else if (sohrSize < 2048)
                     {
-                        finished = false;
+                        finished = (sohrSize == 12);
 
                         // Allocate the entire SohR.
                         sohrBytes = new byte[(long)sohrSize];
