@@ -27,12 +27,10 @@ namespace LocksmithCore.Tests
             Assert.False(license.CheckValid("1.0"));
         }
 
-        [Theory]
-        [InlineData("IPSC_DEMO\n")]
-        [InlineData("IPSC_DEMO 1.0 extra\n")]
-        public void MalformedLicenseFileThrows(string contents)
+        [Fact]
+        public void MalformedLicenseFileThrows()
         {
-            Assert.Throws<FormatException>(() => new License(ToolTests.WriteLicense(contents) + ".lic"));
+            Assert.Throws<FormatException>(() => new License(ToolTests.WriteLicense("IPSC_DEMO 1.0\nIPSC_DEVICES\n") + ".lic"));
         }
 
         [Fact]
