@@ -101,7 +101,7 @@ namespace LocksmithCore
             // We should now have an entire SohR Header.
             try
             {
-                if (sohrBuffer.Length == 12)
+                if (totalNumBytesReadSoFar == 12)
                 {
                     // Now get the SohR size, it's the last 4 bytes of the 12 byte SohR header.
                     using (MemoryStream memStream = new MemoryStream(sohrBuffer))
@@ -198,6 +198,9 @@ namespace LocksmithCore
                         if (numBytesReceived == 0)
                         {
                             ServiceLogger.Debug("Zero length receive.");
+
+                            // The Peer closed before the entire SOH arrived.
+                            sohrBytes = null;
                         }
                     }
                     else
@@ -250,7 +253,7 @@ namespace LocksmithCore
         private void ProcessDirectSSLSohReaderException(Exception exceptionParam)
         {
             ServiceLogger.Error(exceptionParam.ToString(), exceptionParam);
-            throw new DirectSSLSohWriterException(exceptionParam.ToString(), exceptionParam.InnerException);
+            throw new DirectSSLSohWriterException(exceptionParam.ToString(), exceptionParam);
         }
     }
 

@@ -109,7 +109,7 @@ namespace LocksmithCore
         public void ProcessSohException (Exception e)
         {
             LocksmithLog.ServiceLogger.Error (e.ToString (), e);
-            throw new SohException (e.Message, e.InnerException);
+            throw new SohException (e.Message, e);
         }
 
         public void ProcessSohException (string msg)

@@ -100,7 +100,7 @@ namespace LocksmithCore
         public void ProcessSohrException (Exception e)
         {
             LocksmithLog.ServiceLogger.Error( e.ToString(), e );
-            throw new SohrException (e.Message, e.InnerException);
+            throw new SohrException (e.Message, e);
         }
 
         public void ProcessSohrException (string msg)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -105,9 +106,9 @@ namespace LocksmithCore.Tests
         }
 
         /// <summary>
-        /// Writes the message from one end of a loopback TLS pair and reads it at the other, which stays open.
+        /// Writes the message from one end of a loopback TLS pair and reads it at the other; the writing end stays open unless told to close.
         /// </summary>
-        private static byte[] SendOverTls(byte[] message)
+        private static byte[] SendOverTls(byte[] message, bool closeAfterWrite = false)
         {
             X509Certificate2 certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestData", "localhost.pfx"), string.Empty);
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -126,6 +127,10 @@ namespace LocksmithCore.Tests
                         accept.Wait();
 
                         new DirectSSLSohWriter().Write(clientStream, message);
+                        if (closeAfterWrite)
+                        {
+                            clientStream.Close();
+                        }
                         Task<byte[]> read = Task.Run(() => new DirectSSLSohReader().Read(serverStream));
                         Assert.True(read.Wait(TimeSpan.FromSeconds(20)), "Read did not return");
                         return read.Result;
@@ -156,6 +161,14 @@ namespace LocksmithCore.Tests
             byte[] header = BuildSohR(1, 2);
             WriteUInt32(header, 8, size);
             Assert.Null(SendOverTls(header));
+        }
+
+        [Fact]
+        public void DirectSSLReadGivesNullWhenThePeerClosesMidMessage()
+        {
+            byte[] soh = BuildSoh(1, 0, "printer", "ok");
+            Assert.Null(SendOverTls(soh.Take(11).ToArray(), true));
+            Assert.Null(SendOverTls(soh.Take(soh.Length - 1).ToArray(), true));
         }
     }
 }
