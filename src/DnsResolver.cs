@@ -206,6 +206,11 @@ namespace LocksmithCore
 
                     ipHostnamePairsToReturn[ip] = hostname;
                 }
+                else
+                {
+                    // Neither a hostname nor an IPv4 address.
+                    invalidAddressesToReturn.Add(address);
+                }
 
                 numOfAddressesResolved++;
             }
@@ -225,6 +230,11 @@ namespace LocksmithCore
         }
         private double GetPercentComplete()
         {
+            if (totalNumOfAddressesToResolve == 0)
+            {
+                return 0.0;
+            }
+
             var result = (numOfAddressesResolved / (double)totalNumOfAddressesToResolve) * 100.0;
             return result;
         }

@@ -44,6 +44,8 @@ namespace LocksmithCore
             invalidAddresses = new List<DeviceImported>();
 
             totalNumThreadsQueued = addressesToResolve.Count;
+            // Release the thread state of the previous Resolve() call.
+            Dispose();
             threadStateInfo = new ThreadStateInfo(totalNumThreadsQueued, resolveIPs);
 
             // See if we need to increase the available thread pool.
@@ -93,6 +95,8 @@ namespace LocksmithCore
             invalidAddresses = new List<string>();
 
             totalNumThreadsQueued = addressesToResolve.Count;
+            // Release the thread state of the previous Resolve() call.
+            Dispose();
             threadStateInfo = new ThreadStateInfo(totalNumThreadsQueued, resolveIPs);
 
             // See if we need to increase the available thread pool.
@@ -123,7 +127,7 @@ namespace LocksmithCore
                 }
                 else
                 {
-                    invalidAddresses.Add(resolver.Hostname);
+                    invalidAddresses.Add(addressesToResolve[stringResolvers.IndexOf(resolver)]);
                 }
             }
 
@@ -132,7 +136,10 @@ namespace LocksmithCore
 
         public void Cancel()
         {
-            threadStateInfo.CancelThreads();
+            if (threadStateInfo != null)
+            {
+                threadStateInfo.CancelThreads();
+            }
         }
 
         /// <summary>
@@ -176,7 +183,7 @@ namespace LocksmithCore
 
         private double GetPercentComplete()
         {
-            if (threadStateInfo == null)
+            if (threadStateInfo == null || totalNumThreadsQueued == 0)
             {
                 return 0.0;
             }

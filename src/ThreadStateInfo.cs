@@ -30,8 +30,7 @@ namespace LocksmithCore
         }
         public void ThreadsFinishedCheck()
         {
-            Interlocked.Decrement(ref currentNumThreadsQueued);
-            if (currentNumThreadsQueued == 0)
+            if (Interlocked.Decrement(ref currentNumThreadsQueued) == 0)
             {
                 threadsFinished.Set();
             }
