@@ -36,15 +36,15 @@ namespace LocksmithCore
             DeviceImported device;
 
             XElement element;
-            foreach (XElement device1 in devDoc.XPathSelectElements("//Device"))
+            foreach (XElement deviceElement in devDoc.XPathSelectElements("//Device"))
             {
                 device = new DeviceImported();
 
-                element = device1.XPathSelectElement(IpAddressElement);
+                element = deviceElement.XPathSelectElement(IpAddressElement);
                 if (element != null) 
                     device.IPAddress = element.Value.Trim();
 
-                element = device1.XPathSelectElement (HostnameElement);
+                element = deviceElement.XPathSelectElement (HostnameElement);
                 if (element != null) 
                     device.HostName = element.Value.Trim ();
 
@@ -91,23 +91,23 @@ namespace LocksmithCore
             devices = new List<DeviceImported>();
             DeviceImported device;
             XElement element;
-            foreach (XElement device1 in devDoc.XPathSelectElements("//Device"))
+            foreach (XElement deviceElement in devDoc.XPathSelectElements("//Device"))
             {
                 device = new DeviceImported();
 
-                element = device1.XPathSelectElement(MacAddressElement);
+                element = deviceElement.XPathSelectElement(MacAddressElement);
                 if (element != null) 
                     device.MacAddress = element.Value.Trim();
 
-                element = device1.XPathSelectElement(DisplayNameElement);
+                element = deviceElement.XPathSelectElement(DisplayNameElement);
                 if (element != null) 
                     device.Model = element.Value.Trim();
 
-                element = device1.XPathSelectElement(IPv4AddressElement);
+                element = deviceElement.XPathSelectElement(IPv4AddressElement);
                 if (element != null) 
                     device.IPAddress = element.Value.Trim();
 
-                element = device1.XPathSelectElement(IPHostnameElement);
+                element = deviceElement.XPathSelectElement(IPHostnameElement);
                 if (element != null) 
                     device.HostName = element.Value.Trim();
 
