@@ -88,7 +88,6 @@ namespace LocksmithCore
         public override Boolean TryDevices(out List<DeviceImported> devices)
         {
             devices = new List<DeviceImported>();
-            devices = new List<DeviceImported>();
             DeviceImported device;
             XElement element;
             foreach (XElement deviceElement in devDoc.XPathSelectElements("//Device"))
