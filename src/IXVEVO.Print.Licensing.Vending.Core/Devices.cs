@@ -36,7 +36,7 @@ namespace LocksmithCore
             DeviceImported device;
 
             XElement element;
-            foreach (XElement deviceElement in devDoc.XPathSelectElements("//Device"))
+            foreach (XElement deviceElement in devDoc.XPathSelectElements("//" + DeviceElement))
             {
                 device = new DeviceImported();
 
@@ -90,7 +90,7 @@ namespace LocksmithCore
             devices = new List<DeviceImported>();
             DeviceImported device;
             XElement element;
-            foreach (XElement deviceElement in devDoc.XPathSelectElements("//Device"))
+            foreach (XElement deviceElement in devDoc.XPathSelectElements("//" + DeviceElement))
             {
                 device = new DeviceImported();
 
