@@ -127,7 +127,7 @@ namespace LocksmithCore
                         finished = (sohrSize == 12);
 
                         // Allocate the entire SohR.
-                        sohrBytes = new byte[(long)sohrSize];
+                        sohrBytes = new byte[sohrSize];
 
                         // Copy the bytes out of the smaller buffer into the larger buffer.
                         System.Buffer.BlockCopy(sohrBuffer, 0, sohrBytes, 0, 12);
