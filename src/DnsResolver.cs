@@ -235,8 +235,7 @@ namespace LocksmithCore
                 return 0.0;
             }
 
-            var result = (numOfAddressesResolved / (double)totalNumOfAddressesToResolve) * 100.0;
-            return result;
+            return (numOfAddressesResolved / (double)totalNumOfAddressesToResolve) * 100.0;
         }
 
         public bool ResolveIPs

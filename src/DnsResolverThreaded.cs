@@ -190,8 +190,7 @@ namespace LocksmithCore
 
             // The smaller the count, more are finished.
             int numCompleted = totalNumThreadsQueued - threadStateInfo.CurrentNumThreadsQueued;
-            double result = ((double)numCompleted / (double)totalNumThreadsQueued) * 100.0;
-            return result;
+            return (numCompleted / (double)totalNumThreadsQueued) * 100.0;
         }
 
         public void Dispose()
