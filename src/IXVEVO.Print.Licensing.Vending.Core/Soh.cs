@@ -275,7 +275,6 @@ namespace LocksmithCore
         private Boolean IsCrcValid (ref Byte[] sohBytes)
         {
             Boolean rc = true;
-            SohHeader sohHeader = this.sohHeader;
             UInt32 zero = 0x0;
             sohBinaryWriter.BaseStream.Position = sizeof (Byte) * 4;
             sohBinaryWriter.Write (zero);
