@@ -157,11 +157,11 @@ namespace LocksmithCore
                 sohBinaryReader.BaseStream.Position = VARIABLE_SECTION_OFFSET;
                 while (sohBinaryReader.BaseStream.Position < sohBytes.Length)
                 {
-                    UInt16 vor = sohBinaryReader.ReadUInt16 ();
-                    UInt16 vol = sohBinaryReader.ReadUInt16 ();
-                    if (vol > 0)
+                    UInt16 oid = sohBinaryReader.ReadUInt16 ();
+                    UInt16 length = sohBinaryReader.ReadUInt16 ();
+                    if (length > 0)
                     {
-                        Byte[] bytes = sohBinaryReader.ReadBytes (vol);
+                        Byte[] bytes = sohBinaryReader.ReadBytes (length);
                         strVal = Encoding.UTF8.GetString (bytes);
                     }
                     else
@@ -169,17 +169,17 @@ namespace LocksmithCore
                         strVal = String.Empty;
                     }
                     LocksmithLog.ServiceLogger.Debug (
-                        "Parsed VariableString " + vor + " = " + strVal);
+                        "Parsed VariableString " + oid + " = " + strVal);
 
                     // Add unique OIDs to Dictionary
-                    if (!stringDict.ContainsKey (vor))
+                    if (!stringDict.ContainsKey (oid))
                     {
-                        stringDict.Add (vor, strVal);
+                        stringDict.Add (oid, strVal);
                     }
                     else
                     {
                         LocksmithLog.ServiceLogger.Warn ("Variable String " +
-                                                    vor + " already exists in the String Dictionary.");
+                                                    oid + " already exists in the String Dictionary.");
                     }
                 }
             }
