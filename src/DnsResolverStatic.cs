@@ -21,28 +21,28 @@ namespace LocksmithCore
                 return AddressType.Unknown;
             }
 
-            AddressType setToReturn = AddressType.Unknown;
+            AddressType addressType = AddressType.Unknown;
 
             try
             {
                 IPAddress parsedIP = IPAddress.Parse(addressToCheck);
                 if (parsedIP.AddressFamily == AddressFamily.InterNetwork)
                 {
-                    setToReturn = AddressType.IPv4;
+                    addressType = AddressType.IPv4;
                 }
                 else
                 {
                     // IPv6 address
-                    setToReturn = AddressType.IPv6;
+                    addressType = AddressType.IPv6;
                 }
             }
             catch (Exception)
             {
                 // Hostname
-                setToReturn = AddressType.Hostname;
+                addressType = AddressType.Hostname;
             }
 
-            return setToReturn;
+            return addressType;
         }
 
         /// <summary>
