@@ -119,15 +119,16 @@ namespace LocksmithCore
             SetMinThreadCount(minThreadCountToRestore);
 
             // Eject the results.
-            foreach (StringResolverThreaded resolver in stringResolvers)
+            for (int i = 0; i < stringResolvers.Count; i++)
             {
+                StringResolverThreaded resolver = stringResolvers[i];
                 if (resolver.Valid)
                 {
                     ipHostnamePairsToReturn[resolver.IpAddress] = resolver.Hostname;
                 }
                 else
                 {
-                    invalidAddresses.Add(addressesToResolve[stringResolvers.IndexOf(resolver)]);
+                    invalidAddresses.Add(addressesToResolve[i]);
                 }
             }
 
